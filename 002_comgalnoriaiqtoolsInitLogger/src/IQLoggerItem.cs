@@ -1,0 +1,88 @@
+using System;
+using System.Windows.Media;
+
+#nullable disable
+namespace com.galnoria.iqtools.Init.Logger;
+
+/// <summary>
+/// One row of the on-screen list. Both colour properties are derived from MessageLevel and have no
+/// setters.
+/// </summary>
+public class IQLoggerItem
+{
+  public ModuleName Module { get; set; }
+
+  public DateTime MessageTime { get; set; }
+
+  public MsgLevel MessageLevel { get; set; }
+
+  public string MessageString { get; set; }
+
+  /// <summary>
+  /// Black for Info, Debug and Trace, dark orange for Warning, and white for Error and Critical,
+  /// which sit on a red background.
+  /// </summary>
+  public System.Windows.Media.Brush MessageLevelColor
+  {
+    get
+    {
+      System.Windows.Media.Brush white = (System.Windows.Media.Brush) System.Windows.Media.Brushes.White;
+      switch (this.MessageLevel)
+      {
+        case MsgLevel.Info:
+        case MsgLevel.Debug:
+        case MsgLevel.Trace:
+          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.Black;
+        case MsgLevel.Warning:
+          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.DarkOrange;
+        default:
+          return white;
+      }
+    }
+  }
+
+  /// <summary>
+  /// The background is red only for Error and Critical.
+  /// </summary>
+  public System.Windows.Media.Brush MessageColorBackground
+  {
+    get
+    {
+      System.Windows.Media.Brush red = (System.Windows.Media.Brush) System.Windows.Media.Brushes.Red;
+      switch (this.MessageLevel)
+      {
+        case MsgLevel.Info:
+        case MsgLevel.Debug:
+        case MsgLevel.Trace:
+        case MsgLevel.Warning:
+          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.White;
+        default:
+          return red;
+      }
+    }
+  }
+
+  public IQLoggerItem()
+  {
+  }
+
+  public IQLoggerItem(
+    ModuleName moduleName,
+    DateTime messageTime,
+    MsgLevel messageLevel,
+    string messageString)
+  {
+    this.Module = moduleName;
+    this.MessageTime = messageTime;
+    this.MessageLevel = messageLevel;
+    this.MessageString = messageString;
+  }
+
+  /// <summary>
+  /// MessageTime is formatted with the current culture.
+  /// </summary>
+  public override string ToString()
+  {
+    return this.Module.ToString() + " " + this.MessageTime.ToString() + " " + (object) this.MessageLevel + " " + this.MessageString;
+  }
+}
