@@ -45,7 +45,8 @@ public abstract class IQ2LoggerBase
       // afterwards.
       foreach (ModuleName module in Enum.GetValues(typeof (ModuleName)))
         IQ2LoggerBase._moduleLevelMap[module] = MsgLevel.Warning;
-      IQ2LoggerBase._Write(ModuleName.Common, MsgLevel.Info, string.Format("{0} was initialized", (object) applicationName));
+      // Written at Warning, the lowest level that the reset map lets through.
+      IQ2LoggerBase._Write(ModuleName.Common, MsgLevel.Warning, string.Format("{0} was initialized", (object) applicationName));
       IQ2LoggerBase._diskSpaceUpdateTimer.Elapsed += new ElapsedEventHandler(IQ2LoggerBase.DiskSpaceUpdateTimer_Elapsed);
       IQ2LoggerBase._diskSpaceUpdateTimer.AutoReset = false;
       IQ2LoggerBase._diskSpaceUpdateTimer.Start();
