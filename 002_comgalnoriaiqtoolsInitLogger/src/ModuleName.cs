@@ -36,4 +36,7 @@ public enum ModuleName
   StatusBarViewModel,
   DataStorage,
   CodeGenerator,
+  App,
+  TOOL,
+  Environment,
 }

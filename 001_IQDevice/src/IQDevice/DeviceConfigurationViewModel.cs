@@ -1,8 +1,4 @@
-using IQTrace.Search;
-using com.galnoria.iqtools.IoLink.Model;
-using com.galnoria.iqtools.IoLink.TraceView;
 using com.galnoria.iqtools.IoLinkMasters;
-using com.galnoria.iqtools.IoLinkMasters.IoLinkIfConfigObj;
 using com.galnoria.iqtools.IoLinkMasters.IOLink;
 using com.galnoria.iqtools.IoLinkMasters.IQGenericDevice;
 
@@ -344,7 +340,7 @@ namespace IQDevice
             return MemberwiseClone();
         }
 
-        public void Download()
+        public IQGenericDeviceDPP Download()
         {
             IQGenericDeviceDPP iQGenericDeviceDPP= new IQGenericDeviceDPP();
 
@@ -357,6 +353,7 @@ namespace IQDevice
             iQGenericDeviceDPP.PDOut = (byte)PDOut;
             iQGenericDeviceDPP.VendorID = vendorID;
             iQGenericDeviceDPP.DeviceID = (uint)deviceID;
+            return iQGenericDeviceDPP;
         }
         public void Submit()
         {

@@ -7,6 +7,9 @@ using Microsoft.Win32;
 using IQToolControl.Controls;
 using System.Windows.Media.Animation;
 using com.galnoria.iqtools.UserControls;
+using IQTool.Command;
+using com.galnoria.iqtools.IoLinkMasters.Gadget;
+using com.galnoria.iqtools.IoLinkMasters.IOLink;
 
 namespace IQDevice
 {
@@ -30,6 +33,7 @@ namespace IQDevice
 		}
 
         private IQDeviceViewModel _viewModel = new IQDeviceViewModel();
+        private IQGadget gadget;
 
         private Cursor def_cursor;
         private System.Windows.Window owner;
@@ -37,6 +41,18 @@ namespace IQDevice
         public IQDeviceControl()
         {
 			InitializeComponent();
+            EventTypeComboBox.ItemsSource = Enum.GetValues(typeof(IOLEventType));
+            EventModeComboBox.ItemsSource = Enum.GetValues(typeof(IOLEventMode));
+            SetModel(_viewModel);
+        }
+
+        /// <summary>
+        /// Links the panel, and each model it shows, to the interface device.
+        /// </summary>
+        public void SetGadget(IQGadget _gadget)
+        {
+            gadget = _gadget;
+            _viewModel.OnSelected(gadget);
         }
 
         public void SetOwner(System.Windows.Window _owner)
@@ -46,7 +62,11 @@ namespace IQDevice
 
         private void SetModel(IQDeviceViewModel _IQDevice)
         {
+            _viewModel.OnSelected(null);
             _viewModel = _IQDevice;
+            _viewModel.OnSelected(gadget);
+            _viewModel.OperateActivated += () => RaiseEvent(new RoutedEventArgs(OperateActivatedEvent));
+            _viewModel.OperateDisactivated += () => RaiseEvent(new RoutedEventArgs(OperateDisactivatedEvent));
             this.DataContext = _viewModel;
             UpdateISDUTreeView();
             PDInDataControl.Data = _viewModel.PDIn;
@@ -192,13 +212,33 @@ namespace IQDevice
         private void SaveConfigButton_Click(object sender, RoutedEventArgs e)
         {
             SaveLoadConfigWindow slcw = new SaveLoadConfigWindow(true, _viewModel);
+            slcw.Closed += (s, e1) =>
+            {
+                // IQDevice stays set only when the configuration was written to the file.
+                if (slcw.IQDevice != null)
+                {
+                    com.galnoria.iqtools.Init.Logger.ActiveLogger.UILogger.Error(com.galnoria.iqtools.Init.Logger.ModuleName.TOOL, "New configuration is saved to file: " + slcw.SaveLoadPath, null);
+                }
+            };
             slcw.Owner = owner;
             slcw.Show();
-            // Show returns at once, so this check runs before the user has chosen a file.
-            if (slcw.IQDevice != null)
+        }
+
+        private void DownloadButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
             {
-                com.galnoria.iqtools.Init.Logger.ActiveLogger.UILogger.Error(com.galnoria.iqtools.Init.Logger.ModuleName.TOOL, "New configuration is saved to file: " + slcw.SaveLoadPath, null);
+                _viewModel.Download();
             }
+            catch (Exception ex)
+            {
+                MessageBox.Show(owner, "Can not download configuration: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        private void SendEventButton_Click(object sender, RoutedEventArgs e)
+        {
+            _viewModel.sendEvent(new IOLEvent(_viewModel.EventType, _viewModel.EventMode, _viewModel.EventCode.HexArrData));
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using com.galnoria.iqtools.Configuration;
-using com.galnoria.iqtools.Core;
 using com.galnoria.iqtools.DataTypes;
 using com.galnoria.iqtools.Init;
 using com.galnoria.iqtools.Init.Logger;
@@ -18,8 +16,7 @@ namespace IQDevice
         {
             UpdateView();
         }
-        [XmlIgnore]
-        public DeviceConfigurationViewModel DeviceConfigurationViewModel { get; set; }
+        public DeviceConfigurationViewModel DeviceConfigurationViewModel { get; set; } = new DeviceConfigurationViewModel();
 
         /// <summary>
         /// Process data buffers are left out of XML serialization; the event settings below are
@@ -35,6 +32,7 @@ namespace IQDevice
         public IOLData EventCode { get; set; } = new IOLData();
 
         private ISDUList isduList = new ISDUList();
+        private IQGadget gadget;
         private string processDataInSet = "";
 
         public event Action OperateActivated;
@@ -47,7 +45,6 @@ namespace IQDevice
         }
         #region Public properties
 
-        [XmlIgnore]
         public ISDUList ISDUList
         {
             get
@@ -67,12 +64,31 @@ namespace IQDevice
         #endregion
 
         #region Public methods
+        /// <summary>
+        /// Submits, then hands the direct parameter page and each ISDU entry to the gadget.
+        /// </summary>
         public void Download()
         {
-
+            Submit();
+            gadget.Download(DeviceConfigurationViewModel.Download());
+            foreach (var index in ISDUList.ISDUIndices)
+            {
+                foreach (var subIndex in index.ISDUSubIndices)
+                {
+                    gadget.DownloadISDU(subIndex.PackToBytes());
+                }
+            }
         }
+
+        /// <summary>
+        /// Links the model to the gadget, leaving any previous one; null only leaves it.
+        /// </summary>
         public void OnSelected(IQGadget gadget)
         {
+            UnSubscribeGenericDevice();
+            this.gadget = gadget;
+            SubscribeGenericDevice();
+            UpdateView();
         }
 
         public void OnDisconnected()
@@ -82,6 +98,7 @@ namespace IQDevice
 
         public void sendEvent(IOLEvent Event)
         {
+            gadget.SendEvent(Event);
         }
 
         public void Submit()
@@ -149,13 +166,13 @@ namespace IQDevice
         private void ErrorResponseHandler(ushort ErrCode, string ErrMessage)
         {
             // Only the message is logged; the error code is dropped.
-            ActiveLogger.UILogger.Error(ModuleName.IQGadget, ErrMessage, null);
+            ActiveLogger.UILogger.Error(ModuleName.Gadget, ErrMessage, null);
             UpdateView();
         }
 
         private void ComLostHandler()
         {
-            ActiveLogger.UILogger.Error(ModuleName.IQGadget, "iqInterface is lost", null);
+            ActiveLogger.UILogger.Error(ModuleName.Gadget, "iqInterface is lost", null);
             UpdateView();
         }
 
@@ -187,13 +204,13 @@ namespace IQDevice
                 OperateDisactivated?.Invoke();
             }
 
-            ActiveLogger.UILogger.Info(ModuleName.IQGadget, $"{newState} state is achieved", null);
+            ActiveLogger.UILogger.Info(ModuleName.Gadget, $"{newState} state is achieved", null);
             UpdateView();
         }
 
         private void IOLEventSentHandler()
         {
-            ActiveLogger.UILogger.Info(ModuleName.IQGadget, $"Event is sent", null);
+            ActiveLogger.UILogger.Info(ModuleName.Gadget, $"Event is sent", null);
             UpdateView();
         }
 
@@ -204,7 +221,7 @@ namespace IQDevice
 
         private void PDInChangedHandler()
         {
-            ActiveLogger.UILogger.Info(ModuleName.IQGadget, "PD In changed: " + PDIn.StringData, null);
+            ActiveLogger.UILogger.Info(ModuleName.Gadget, "PD In changed: " + PDIn.StringData, null);
             UpdateView();
         }
 
@@ -215,7 +232,7 @@ namespace IQDevice
 
         private void PDOutChangedHandler()
         {
-            ActiveLogger.UILogger.Info(ModuleName.IQGadget, "PD Out changed: " + PDOut.StringData, null);
+            ActiveLogger.UILogger.Info(ModuleName.Gadget, "PD Out changed: " + PDOut.StringData, null);
             UpdateView();
         }
 
@@ -233,9 +250,31 @@ namespace IQDevice
         }
         private void SubscribeGenericDevice()
         {
+            if (gadget == null)
+                return;
+            gadget.ErrorResponse += ErrorResponseHandler;
+            gadget.ComLost += ComLostHandler;
+            gadget.IOLStateChanged += IOLStateChangedHandler;
+            gadget.IOLEventSent += IOLEventSentHandler;
+            gadget.PDInChanged += PDInChangedHandler;
+            gadget.PDInValidChanged += PDInValidChangedHandler;
+            gadget.PDOutChanged += PDOutChangedHandler;
+            gadget.PDOutValidChanged += PDOutValidChangedHandler;
+            gadget.DisposeMode += OnDisposeModeHandler;
         }
         private void UnSubscribeGenericDevice()
         {
+            if (gadget == null)
+                return;
+            gadget.ErrorResponse -= ErrorResponseHandler;
+            gadget.ComLost -= ComLostHandler;
+            gadget.IOLStateChanged -= IOLStateChangedHandler;
+            gadget.IOLEventSent -= IOLEventSentHandler;
+            gadget.PDInChanged -= PDInChangedHandler;
+            gadget.PDInValidChanged -= PDInValidChangedHandler;
+            gadget.PDOutChanged -= PDOutChangedHandler;
+            gadget.PDOutValidChanged -= PDOutValidChangedHandler;
+            gadget.DisposeMode -= OnDisposeModeHandler;
         }
 
         #endregion

@@ -244,17 +244,24 @@ namespace IQDevice
 
 
         /// <summary>
-        /// Expects the data length at offset 5 and the data from offset 6. Byte 3 and any min or
-        /// max length bytes are not read back. Example: 00 15 gives Index 21.
+        /// The reverse of PackToBytes: the data length is at offset 5, or at 7 after the min and
+        /// max length when IsLimited. Byte 3 is not read back. Example: 00 15 gives Index 21.
         /// </summary>
-        public void UnpackFromBytes(IList<byte> bytes)
+        public void UnpackFromBytes(List<byte> bytes)
         {
             this.Index = (UInt16)(bytes[0] * 0x100 + bytes[1]);
             this.SubIndex = bytes[2];
             this.IsLimited = ((bytes[4] >> 3) & 0x01) == 0x01;
             this.IsWrite = ((bytes[4] >> 2) & 0x01) == 0x01;
             this.IsRead = ((bytes[4] >> 1) & 0x01) == 0x01;
-            this.Data = new List<byte>(bytes.GetRange(6, bytes[5]));
+            int lengthAt = 5;
+            if (this.IsLimited)
+            {
+                this.minLength = bytes[5];
+                this.maxLength = bytes[6];
+                lengthAt = 7;
+            }
+            this.Data = new List<byte>(bytes.GetRange(lengthAt + 1, bytes[lengthAt]));
         }
 
         public void Submit()

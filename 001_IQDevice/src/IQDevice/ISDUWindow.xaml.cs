@@ -8,6 +8,7 @@ namespace IQDevice
     using System.Windows.Media.Imaging;
 
     using com.galnoria.iqtools.UserControls;
+    using IQTool.Command;
 
     public partial class ISDUWindow : Window
     {

@@ -13,11 +13,12 @@ namespace IQDevice
     public partial class SaveLoadConfigWindow : Window, INotifyPropertyChanged
     {
         private bool IsSave = false;
+        private bool isOkPressed = false;
         private string saveLoadPath;
 
         /// <summary>
         /// After the window closes this holds the model that was saved or loaded, or null if the
-        /// save or load failed.
+        /// save or load failed or the window was closed without OK.
         /// </summary>
         public IQDeviceViewModel IQDevice;
 
@@ -112,6 +113,7 @@ namespace IQDevice
             }
 
             // The window closes on success and on failure alike; IQDevice tells the two apart.
+            isOkPressed = true;
             this.Close();
         }
 
@@ -122,6 +124,15 @@ namespace IQDevice
 
         public void propertyChangedCallback(object sender, PropertyChangedEventArgs e)
         {
+        }
+
+        protected override void OnClosed(System.EventArgs e)
+        {
+            if (!isOkPressed)
+            {
+                this.IQDevice = null;
+            }
+            base.OnClosed(e);
         }
 
         #region INotifyPropertyChanged members

@@ -1,4 +1,6 @@
 using com.galnoria.iqtools.UserControls;
+using com.galnoria.iqtools.IoLinkMasters.IOLink;
+using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -21,6 +23,9 @@ namespace IQDevice
             InitializeComponent();
             this.Icon = (ImageSource)BitmapFrame.Create(IQToolResourceManager.GetUri("IconUrl"));
             this.DataContext = _deviceConfigurationViewModel;
+            RevisionComboBox.ItemsSource = Enum.GetValues(typeof(RevisionIdIOL));
+            PDInUnitComboBox.ItemsSource = PDOutUnitComboBox.ItemsSource = Enum.GetValues(typeof(PDLenUnit));
+            ODSizePreoperateComboBox.ItemsSource = ODSizeOperateComboBox.ItemsSource = _deviceConfigurationViewModel.ODSizes;
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

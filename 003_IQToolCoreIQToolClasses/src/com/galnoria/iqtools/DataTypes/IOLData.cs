@@ -16,7 +16,7 @@ namespace com.galnoria.iqtools.DataTypes
         [XmlAttribute("Type")]
         public IOLDataType Type = IOLDataType.BYTE_ARRAY;
         [XmlAttribute("IsReadonly")]
-        public bool IsReadonly;
+        public bool IsReadonly { get; set; }
 
         [XmlAttribute("Data")]
         public string StringData
