@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 
 namespace com.galnoria.iqtools.Utils
 {
@@ -30,6 +31,27 @@ namespace com.galnoria.iqtools.Utils
                 res.Add(b);
             }
             return res;
+        }
+
+        /// <summary>
+        /// Microseconds as "HH:mm:ss.ffffff"; the hours go on past 24.
+        /// </summary>
+        public static string TimeToShowVal(ulong microSec)
+        {
+            return string.Format("{0:00}:{1:00}:{2:00}.{3:000000}", microSec / 3600000000, microSec / 60000000 % 60, microSec / 1000000 % 60, microSec % 1000000);
+        }
+
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> source)
+        {
+            return source == null || !source.Any();
+        }
+
+        /// <summary>
+        /// Runs the action on the application's UI thread and waits for it.
+        /// </summary>
+        public static void ToGuiThreadSync(Action action)
+        {
+            Application.Current.Dispatcher.Invoke(action);
         }
     }
 }
