@@ -15,11 +15,11 @@ namespace IQTool.Tests
         [ModuleInitializer]
         internal static void Initialize()
         {
-            Directory.CreateDirectory(Folder);
+            Directory.CreateDirectory(Path.Combine(Folder, "appdata"));
             string config = Path.Combine(Folder, "IQTool.dll.config");
             File.Copy(Path.Combine(AppContext.BaseDirectory, "IQTool.config"), config);
             AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", config);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Folder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "appdata"));
         }
     }
 }

@@ -1,29 +1,21 @@
-using com.galnoria.iqtools.Core.Initializator;
+using com.galnoria.iqtools.Core;
 using com.galnoria.iqtools.Init;
 using com.galnoria.iqtools.Init.Logger;
-using com.galnoria.iqtools.Init.References;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using com.galnoria.iqtools.IoLink.Model;
 using com.galnoria.iqtools.IoLink.Parser;
-using com.galnoria.iqtools.IoLink.Configuration;
 using com.galnoria.iqtools.Utils;
 using com.galnoria.iqtools.IoLinkMasters.IQMonitor;
-using com.galnoria.iqtools.IoLink.Services.Trigger;
-using com.galnoria.iqtools.IoLink.DataTypes;
-using com.galnoria.iqtools.IoLink.Definitions;
 using com.galnoria.iqtools.DataTypes;
 using com.galnoria.iqtools.UserControls;
 using System.Diagnostics;
-using com.galnoria.iqtools.IoLink.FrameId.Definitions;
 using System.Windows.Media;
 using com.galnoria.iqtools.Main.IQMonitor;
-using com.galnoria.iqtools.IoLink.Parser.Helper;
-using com.galnoria.iqtools.IoLink.Parser.Ods;
 using System.Timers;
-using com.galnoria.iqtools.IoLink.FrameId.DataTypes;
 using System.Threading;
 using com.galnoria.iqtools.Main.src.IQTrace.Setting;
 using com.galnoria.iqtools.Configuration;
@@ -36,7 +28,7 @@ namespace IQTrace
     /// </summary>
     public partial class IQMonitorControl : UserControl
     {
-        private const ModuleName _currentModule = ModuleName.IQMonitor;        
+        private const ModuleName _currentModule = ModuleName.Monitor;        
         private System.Windows.Input.Cursor def_cursor;
 
         public Window owner;
@@ -76,20 +68,21 @@ namespace IQTrace
 
             _diskSpaceUpdateTimer.Elapsed += DiskSpaceUpdateTimer_Elapsed;
             _diskSpaceUpdateTimer.AutoReset = false;
+
+            MessageSearchRadioButton.IsChecked = true;
         }
 
         /// <summary>
         /// Runs on a thread-pool thread. Because AutoReset is false, the check repeats only while
-        /// the monitor stays in live update, since the restart below is inside that branch. Unknown
-        /// is treated like VeryLow, so a path whose free space cannot be read also stops capture.
+        /// the monitor stays in live update, since the restart below is inside that branch. A path
+        /// whose free space cannot be read throws in FileUtils, which ends the checks.
         /// </summary>
         private void DiskSpaceUpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             if (_viewModel.MonitorState == MonitorStates.LiveUpdate)
             {
                 FileUtils.DiskSpaceLevels diskFreeState = FileUtils.GetDiskSpaceLevelFromPath(_viewModel.WorkingDirectory, 5, 5);
-                if (diskFreeState == FileUtils.DiskSpaceLevels.VeryLow ||
-                    diskFreeState == FileUtils.DiskSpaceLevels.Unknown) 
+                if (diskFreeState == FileUtils.DiskSpaceLevels.Critical)
                 {
                     // The stop and the message box must run on the UI thread, because
                     // StartStopButton_Click touches TraceView and the toggle button. A non-null
@@ -259,7 +252,7 @@ namespace IQTrace
             if (_viewModel.MonitorState == MonitorStates.Stopped)
             {
                 FileUtils.DiskSpaceLevels diskFreeState = FileUtils.GetDiskSpaceLevelFromPath(_viewModel.WorkingDirectory, 5, 5);
-                if (diskFreeState == FileUtils.DiskSpaceLevels.VeryLow)
+                if (diskFreeState == FileUtils.DiskSpaceLevels.Critical)
                 {                    
                     System.Windows.MessageBox.Show(owner, "Disk free space is very low. To prevent system instability the monitor works only, if free space is more then 5% ",
                         "Monitor error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -434,6 +427,23 @@ namespace IQTrace
         Int32 _searchMatchedListIndex;
         ISearchParametersBundle _currentSearch;
 
+        /// <summary>
+        /// Shows the search control of the chosen kind and hides the others.
+        /// </summary>
+        private void SearchKindRadioButton_Checked(object sender, RoutedEventArgs e)
+        {
+            ISearchParametersControl chosen = sender == ISDUSearchRadioButton ? ISDUSearchControl
+                : sender == EventSearchRadioButton ? (ISearchParametersControl)EventSearchControl : MSEQSearchControl;
+            foreach (ISearchParametersControl control in new ISearchParametersControl[] { MSEQSearchControl, ISDUSearchControl, EventSearchControl })
+            {
+                if (control == chosen)
+                    control.Show();
+                else
+                    control.Hide();
+            }
+            ActiveSearchControl = chosen;
+        }
+
         private void FindPrevObjButton_Click(object sender, RoutedEventArgs e)
         {
             _viewModel.SearchButtonsEnabled = false;
@@ -452,10 +462,27 @@ namespace IQTrace
         
         #region SEARCH UTILS
 
+        /// <summary>
+        /// Collects the displayed items whose trace object matches the current search, so that the
+        /// first Find next gives the first of them, and returns how many matched.
+        /// </summary>
         private Int32 SearchMatchedInDisplayedSegment()
         {
+            _searchMatchedList = TraceView.Items.OfType<TreeViewItem>().Where(item => IsSearchMatch(item.DataContext, _currentSearch)).ToList();
+            _searchMatchedListIndex = -1;
             return _searchMatchedList.Count;
 
+        }
+
+        /// <summary>
+        /// The object is made into the bundle of its kind, which is tested against the search.
+        /// </summary>
+        private static Boolean IsSearchMatch(object traceObject, ISearchParametersBundle searchBundle)
+        {
+            ISearchParametersBundle bundle = traceObject is TraceMessage message ? new MSEQSearchParameters(message)
+                : traceObject is TraceISDU isdu ? new ISDUSearchParameters(isdu)
+                : traceObject is TraceEvent traceEvent ? (ISearchParametersBundle)new EventsSearchParameters(traceEvent) : null;
+            return bundle != null && bundle.Equals(searchBundle);
         }
 
         /// <summary>
@@ -474,11 +501,21 @@ namespace IQTrace
 
         private TraceSegment SearchFurtherSegments(ISearchParametersBundle searchBundle)
         {
+            for (int i = _viewModel.CurrentSegmentIndex + 1; i < _viewModel.Segments.Count; i++)
+            {
+                if (_viewModel.ReadSegment(i).Any(traceObject => IsSearchMatch(traceObject, searchBundle)))
+                    return _viewModel.Segments[i];
+            }
             return null;
         }
 
         private TraceSegment SearchPreviousSegments(ISearchParametersBundle searchBundle)
         {
+            for (int i = _viewModel.CurrentSegmentIndex - 1; i >= 0; i--)
+            {
+                if (_viewModel.ReadSegment(i).Any(traceObject => IsSearchMatch(traceObject, searchBundle)))
+                    return _viewModel.Segments[i];
+            }
             return null;
         }
 
@@ -533,8 +570,8 @@ namespace IQTrace
             ISearchParametersBundle nextSearch = this.ActiveSearchControl.GetSearchParametersBundle();
             if (IsNewSearchNeeded(nextSearch))
             {
-                // The count is never negative, so this branch is skipped and a new search is not
-                // prepared here.
+                // SearchMatchedInDisplayedSegment prepares the new search on the displayed items.
+                // Its count is never negative, so the branch below is skipped.
                 if (SearchMatchedInDisplayedSegment() < 0)
                 {
 

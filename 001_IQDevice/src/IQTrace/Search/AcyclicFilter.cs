@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using com.galnoria.iqtools.IoLink.Model;
-using IQDevice;
 using Utils = com.galnoria.iqtools.Utils;
 
 namespace IQTrace.Search {
