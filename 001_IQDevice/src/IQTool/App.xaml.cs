@@ -24,7 +24,7 @@ namespace IQTool
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             string appName = Assembly.GetExecutingAssembly().GetName().Name;
-            com.galnoria.iqtools.Init.Logger.ActiveLogger.InitializeLogger(com.galnoria.iqtools.Init.Logger.LoggerType.SimpleLogger, Path.Combine(Path.GetTempPath(), appName), appName);
+            com.galnoria.iqtools.Init.Logger.ActiveLogger.InitializeLogger(com.galnoria.iqtools.Init.Logger.LoggerType.Text, Path.Combine(Path.GetTempPath(), appName), appName);
             
             Initializator.ReadSystemConfig();
 
