@@ -22,7 +22,8 @@ namespace com.galnoria.iqtools.IoLinkMasters.IQMonitor
 
         /// <summary>
         /// Replays on a background thread, waiting between records as their timestamps do (at
-        /// most 100 ms). Without a replay file the thread reports the device as not connected.
+        /// most 100 ms). Without a replay file the thread reports, after that wait, that the
+        /// device is not connected.
         /// </summary>
         public void Start()
         {
@@ -43,6 +44,7 @@ namespace com.galnoria.iqtools.IoLinkMasters.IQMonitor
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
             {
+                Thread.Sleep(TimeSpan.FromMilliseconds(MaxDelayMs));
                 Error?.Invoke("monitor device is not connected");
                 return;
             }

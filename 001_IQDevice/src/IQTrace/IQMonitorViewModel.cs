@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -65,7 +66,7 @@ namespace com.galnoria.iqtools.Main.IQMonitor
         /// </summary>
         public int CurrentSegmentIndex { get; private set; } = -1;
 
-        public List<TraceEvent> UiTriggerEventsHelper { get; } = new List<TraceEvent>();
+        public ObservableCollection<TraceEvent> UiTriggerEventsHelper { get; } = new ObservableCollection<TraceEvent>();
 
         public bool IsRedrawEnabled => !IsLive && CurrentSegmentIndex >= 0;
 
