@@ -463,13 +463,14 @@ namespace IQTrace
         #region SEARCH UTILS
 
         /// <summary>
-        /// Collects the displayed items whose trace object matches the current search, so that the
-        /// first Find next gives the first of them, and returns how many matched.
+        /// Collects the displayed items whose trace object matches the current search, and returns how
+        /// many matched. The index starts at -1 for a forward search and at the match count for a
+        /// backward one, so that the first Find next gives the first match and the first Find previous the last.
         /// </summary>
-        private Int32 SearchMatchedInDisplayedSegment()
+        private Int32 SearchMatchedInDisplayedSegment(Boolean isPrevious)
         {
             _searchMatchedList = TraceView.Items.OfType<TreeViewItem>().Where(item => IsSearchMatch(item.DataContext, _currentSearch)).ToList();
-            _searchMatchedListIndex = -1;
+            _searchMatchedListIndex = isPrevious ? _searchMatchedList.Count : -1;
             return _searchMatchedList.Count;
 
         }
@@ -572,7 +573,7 @@ namespace IQTrace
             {
                 // SearchMatchedInDisplayedSegment prepares the new search on the displayed items.
                 // Its count is never negative, so the branch below is skipped.
-                if (SearchMatchedInDisplayedSegment() < 0)
+                if (SearchMatchedInDisplayedSegment(isPrevious) < 0)
                 {
 
                     TraceSegment segment = isPrevious
@@ -582,7 +583,7 @@ namespace IQTrace
                     if (segment != null)
                     {
                         SwitchSegment(_viewModel.Segments.IndexOf(segment));
-                        SearchMatchedInDisplayedSegment();
+                        SearchMatchedInDisplayedSegment(isPrevious);
                     }
                 }
             }
@@ -594,7 +595,7 @@ namespace IQTrace
                 if (segment != null)
                 {
                     SwitchSegment(_viewModel.Segments.IndexOf(segment));
-                    SearchMatchedInDisplayedSegment();
+                    SearchMatchedInDisplayedSegment(isPrevious);
                     viewObj = TryGetFromDisplayedSegment(isPrevious, true);
                 }
                 else
