@@ -137,6 +137,26 @@ namespace IQTool.Tests
             Assert.Throws<IQException>(() => config.Submit());
             Assert.Throws<IQException>(() => config.DeviceID = 16777216);
             Assert.Throws<IQException>(() => config.MinCycleTimeMult = 64);
+
+            // Without process data, OD size 2 is code 1 (0x02 in the capability byte).
+            config = new DeviceConfigurationViewModel { PDInLength = 0, PDOutLength = 0, ODSizeOperate = 2 };
+            config.Submit();
+            Assert.Equal(0x03, config.MseqCapability);
+
+            // Revision 1.0: more than 2 bytes of process data need OD size 2 (interleave, code 1), up
+            // to 2 bytes need size 1 (code 0), and sizes 8 and 32 do not exist.
+            config = new DeviceConfigurationViewModel { RevisionID = RevisionIdIOL.Rev1_0, IsPDInLengthBytes = true, PDInLength = 4, ODSizeOperate = 2 };
+            config.Submit();
+            Assert.Equal(0x03, config.MseqCapability);
+            config.ODSizeOperate = 1;
+            Assert.Throws<IQException>(() => config.Submit());
+            config = new DeviceConfigurationViewModel { RevisionID = RevisionIdIOL.Rev1_0, ODSizeOperate = 2 };
+            Assert.Throws<IQException>(() => config.Submit());
+            config.ODSizeOperate = 8;
+            Assert.Throws<IQException>(() => config.Submit());
+            config.ODSizeOperate = 1;
+            config.Submit();
+            Assert.Equal(0x01, config.MseqCapability);
         }
 
         [Fact]

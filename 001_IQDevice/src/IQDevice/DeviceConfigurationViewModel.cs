@@ -221,10 +221,14 @@ namespace IQDevice
         {
             get
             {
-                // In bits mode the size is rounded up to whole bytes: up to 8 bits is 1 byte and 9
-                // to 16 bits is 2. A length of 0 bits still counts as 1.
+                // In bits mode the size is rounded up to whole bytes: 0 bits is 0 bytes, up to 8
+                // bits is 1 byte and 9 to 16 bits is 2.
                 if (!IsPDInLengthBytes)
                 {
+                    if (PDInLength == 0)
+                    {
+                        return 0;
+                    }
                     if (PDInLength <= 8)
                     {
                         return 1;
@@ -266,6 +270,10 @@ namespace IQDevice
             {
                 if (!IsPDOutLengthBytes)
                 {
+                    if (PDOutLength == 0)
+                    {
+                        return 0;
+                    }
                     if (PDOutLength <= 8)
                     {
                         return 1;
@@ -309,8 +317,7 @@ namespace IQDevice
         [XmlElement]
         public bool SIOSupport
         {
-            // Bit 6 of PDIn. A zero byte length in Submit clears the whole byte, this bit
-            // included.
+            // Bit 6 of PDIn. Submit rewrites only the length bits, so this bit is kept.
             get { return (PDIn & 64) == 64; }
             set
             {
@@ -372,7 +379,7 @@ namespace IQDevice
                 if (PDInLength == 0)
                 {
                     IsPDInLengthBytes = false;
-                    PDIn = 0;
+                    PDIn = (byte)(PDIn & 192);
                 }
                 else
                 if (PDInLength < 3)
@@ -451,11 +458,11 @@ namespace IQDevice
             if (RevisionID.Equals(RevisionIdIOL.Rev1_0))
             {
                 OD = 0;
-                if ((PDInLength == 0) && (PDOutLength == 0))
+                if ((ODSizeOperate == 1) || (ODSizeOperate == 2))
                 {
                     if (ODSizeOperate == 2)
                         OD = 1;
-                    else if (ODSizeOperate == 1)
+                    if ((PDInLength != 0) || (PDOutLength != 0))
                     {
                         if (((PDInLength != 0) && IsPDInLengthBytes) ||
                             ((PDOutLength != 0) && IsPDOutLengthBytes))
@@ -469,10 +476,10 @@ namespace IQDevice
                                 throw (new IQException("OD size in operate can be only 1 for revision 1.0, if PD In and Out size less than 3 bytes"));
                         }
                     }
-                    else
-                    {
-                        throw (new IQException("OD size in operate can be only 1 or 2 for revision 1.0"));
-                    }
+                }
+                else
+                {
+                    throw (new IQException("OD size in operate can be only 1 or 2 for revision 1.0"));
                 }
             }
             else

@@ -82,7 +82,7 @@ namespace IQDevice
                     XmlSerializer serializer = new XmlSerializer(typeof(IQDeviceViewModel));
                     // If no path was chosen or typed, SaveLoadPath is null and StreamWriter
                     // throws. The catch below reports this.
-                    TextWriter textWriter = new StreamWriter(SaveLoadPath);
+                    using TextWriter textWriter = new StreamWriter(SaveLoadPath);
                     serializer.Serialize(textWriter, this.IQDevice);
                     textWriter.Close();
                 }
@@ -97,7 +97,7 @@ namespace IQDevice
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(IQDeviceViewModel));
-                    TextReader textReader = new StreamReader(SaveLoadPath);
+                    using TextReader textReader = new StreamReader(SaveLoadPath);
                     this.IQDevice = (IQDeviceViewModel)serializer.Deserialize(textReader);
                     textReader.Close();
                     // Submit validates the loaded model. A failure there also ends up in the catch

@@ -45,12 +45,12 @@ namespace IQTool
         {
             Exception ex = args.ExceptionObject as Exception;  
             com.galnoria.iqtools.Init.Logger.ActiveLogger.Critical(com.galnoria.iqtools.Init.Logger.ModuleName.App, "Unhandled exception", ex);
-            MessageBox.Show(
+            this.Dispatcher.Invoke(() => MessageBox.Show(
                 this.MainWindow,
                 ex.Message,  
                 "Unhandled exception",  
                 MessageBoxButton.OK,
-                MessageBoxImage.Error);
+                MessageBoxImage.Error));
             System.Environment.Exit(0);
         }
 

@@ -20,13 +20,12 @@ namespace IQTrace
         public bool IsShowPD { get; set; }
 
         /// <summary>
-        /// This throws if the settings file is missing or malformed. The reader is not closed on a
-        /// failed deserialize.
+        /// This throws if the settings file is missing or malformed. The reader is closed either way.
         /// </summary>
         public static MonitorOptions LoadFromXmlFile()
         {
             XmlSerializer serializer = new XmlSerializer(typeof(MonitorOptions));
-            TextReader reader = new StreamReader(settingsPath);
+            using TextReader reader = new StreamReader(settingsPath);
             MonitorOptions newSettings = (MonitorOptions)serializer.Deserialize(reader);
 
             reader.Close();
