@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -15,7 +16,7 @@ public abstract class IQ2LoggerBase
   private static object m_locker = new object();
   private static string _folderPath = string.Empty;
   private static string _filePath = string.Empty;
-  private static Dictionary<ModuleName, MsgLevel> _moduleLevelMap = new Dictionary<ModuleName, MsgLevel>();
+  private static ConcurrentDictionary<ModuleName, MsgLevel> _moduleLevelMap = new ConcurrentDictionary<ModuleName, MsgLevel>();
   private static FileUtils.DiskSpaceLevels _lastdiskSpaceLevel = FileUtils.DiskSpaceLevels.Available;
   /// <summary>
   /// Checks free space every 5 s. With AutoReset off and a restart at the end of the handler,
@@ -50,6 +51,8 @@ public abstract class IQ2LoggerBase
       IQ2LoggerBase._diskSpaceUpdateTimer.Elapsed += new ElapsedEventHandler(IQ2LoggerBase.DiskSpaceUpdateTimer_Elapsed);
       IQ2LoggerBase._diskSpaceUpdateTimer.AutoReset = false;
       IQ2LoggerBase._diskSpaceUpdateTimer.Start();
+      // Only the instance being created subscribes afterwards, so earlier loggers are released.
+      IQ2LoggerBase.LogBaseMessageReceived = null;
     }
   }
 

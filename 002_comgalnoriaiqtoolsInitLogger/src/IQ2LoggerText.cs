@@ -10,8 +10,8 @@ namespace com.galnoria.iqtools.Init.Logger;
 public class IQ2LoggerText : IQ2LoggerBase, ILogger
 {
   /// <summary>
-  /// The base must be initialized before subscribing. The static event then holds a reference to
-  /// every instance created.
+  /// The base must be initialized before subscribing. Initializing drops the subscriptions of
+  /// earlier instances, so the static event holds only the newest one.
   /// </summary>
   public IQ2LoggerText(string folderPath, string applicationName)
   {

@@ -34,8 +34,7 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
     set
     {
       this._logItems = value;
-      // Raised under this exact name in the whole class, so listeners must match the string.
-      this.OnPropertyChanged("UiLogger.LogItems");
+      this.OnPropertyChanged("LogItems");
     }
   }
 
@@ -45,7 +44,7 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
     Application.Current.Dispatcher.BeginInvoke((Delegate) new Action(() =>
     {
       this._logItems.Clear();
-      this.OnPropertyChanged("UiLogger.LogItems");
+      this.OnPropertyChanged("LogItems");
     }), new object[0]);
   }
 
@@ -120,7 +119,7 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
       // The last items of a burst get no notice until a later message.
       if ((DateTime.Now - this._uiUpdateTime).TotalMilliseconds < 200.0)
         return;
-      this.OnPropertyChanged("UiLogger.LogItems");
+      this.OnPropertyChanged("LogItems");
       this._uiUpdateTime = DateTime.Now;
     }), new object[0]);
   }
