@@ -95,9 +95,9 @@ namespace IQToolCore.IQToolClasses
             try
             {
                 XmlSerializer mySerializer = new XmlSerializer(typeof(IQMacro));
-                // If Serialize throws, the writer is not closed and the file may stay open and
-                // partly written; the method then returns false.
-                TextWriter txtWriter = new StreamWriter(path);
+                // If Serialize throws, the writer is still closed, but the file may be left partly
+                // written; the method then returns false.
+                using TextWriter txtWriter = new StreamWriter(path);
                 mySerializer.Serialize(txtWriter, this);
                 txtWriter.Close();
                 return true;
@@ -119,7 +119,7 @@ namespace IQToolCore.IQToolClasses
                 XmlSerializer ser = new XmlSerializer(typeof(IQMacro));
                 // Any read or format error yields null, so callers must check for null instead of
                 // catching exceptions.
-                TextReader reader = new StreamReader(path);
+                using TextReader reader = new StreamReader(path);
                 IQMacro m = (IQMacro)ser.Deserialize(reader);
                 reader.Close();
                 return m;
@@ -169,7 +169,7 @@ namespace IQToolCore.IQToolClasses
                         performer.PerformAction(action_enumerator.Current);
                     else
                     {
-                        ActiveLogger.UILogger.Error(ModuleName.Macros, $"Stop macro {Name}");
+                        ActiveLogger.UILogger.Info(ModuleName.Macros, $"Stop macro {Name}");
                         // Clears every ActionPerformed handler on the performer, not only this
                         // one, so later reports do not restart the walk.
                         performer.ClearActionPerformed();
@@ -181,7 +181,7 @@ namespace IQToolCore.IQToolClasses
             // The handler must be attached before the first action starts, in case the performer
             // reports completion synchronously from PerformAction.
             performer.ActionPerformed += performHandler;
-            ActiveLogger.UILogger.Error(ModuleName.Macros, $"Start macro {Name}");
+            ActiveLogger.UILogger.Info(ModuleName.Macros, $"Start macro {Name}");
             performHandler(null);
         }
     }
