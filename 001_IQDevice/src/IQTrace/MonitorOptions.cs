@@ -85,7 +85,7 @@ namespace IQTrace
 
             XmlSerializer serializer = new XmlSerializer(typeof(MonitorOptions));
             // An existing settings file is overwritten entirely.
-            TextWriter writer = new StreamWriter(settingsPath);
+            using TextWriter writer = new StreamWriter(settingsPath);
             serializer.Serialize(writer, this);
             writer.Close();
         }
