@@ -25,20 +25,16 @@ public static class ActiveLogger
       throw new NotImplementedException($"log format [{loggerType}] is not supported");
     // Calling this again builds a new text logger, which reinitializes the shared static file
     // writer in the base class.
-    ActiveLogger._logger = (ILogger) new IQ2LoggerText(folderPath, applicationName);
-    ActiveLogger._logger.LogMessageReceived += new LogMessageHandler(ActiveLogger.Logger_LogMessageReceived);
+    ActiveLogger._logger = new IQ2LoggerText(folderPath, applicationName);
+    ActiveLogger._logger.LogMessageReceived += ActiveLogger.Logger_LogMessageReceived;
   }
 
   /// <summary>
-  /// Relays disk-space notices from the text logger to subscribers. The local copy keeps a
-  /// concurrent unsubscribe from nulling the delegate between check and call.
+  /// Relays disk-space notices from the text logger to subscribers.
   /// </summary>
   private static void Logger_LogMessageReceived(MsgLevel msgLevel, string message)
   {
-    LogMessageHandler logMessageReceived = ActiveLogger.LogMessageReceived;
-    if (logMessageReceived == null)
-      return;
-    logMessageReceived(msgLevel, message);
+    ActiveLogger.LogMessageReceived?.Invoke(msgLevel, message);
   }
 
   public static void Trace(ModuleName moduleName, string message, Exception exception = null)

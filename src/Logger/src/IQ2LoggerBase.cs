@@ -23,7 +23,7 @@ public abstract class IQ2LoggerBase
   /// checks never overlap.
   /// </summary>
   private static System.Timers.Timer _diskSpaceUpdateTimer = new System.Timers.Timer(5000.0);
-  private static StreamWriter _streamWriter = (StreamWriter) null;
+  private static StreamWriter _streamWriter = null;
 
   public static event LogMessageHandler LogBaseMessageReceived;
 
@@ -40,15 +40,15 @@ public abstract class IQ2LoggerBase
         Directory.CreateDirectory(folderPath);
       // Name pattern is {app}_DD_MM_YYYY_HH_mm.log. The writer opens in append mode, so restarts
       // within the same minute share one file.
-      IQ2LoggerBase._filePath = Path.Combine(folderPath, string.Format("{0}_{1:D2}_{2:D2}_{3:D4}_{4:D2}_{5:D2}.log", (object) applicationName, (object) DateTime.Now.Date.Day, (object) DateTime.Now.Date.Month, (object) DateTime.Now.Date.Year, (object) DateTime.Now.Hour, (object) DateTime.Now.Minute));
+      IQ2LoggerBase._filePath = Path.Combine(folderPath, string.Format("{0}_{1:D2}_{2:D2}_{3:D4}_{4:D2}_{5:D2}.log", applicationName, DateTime.Now.Date.Day, DateTime.Now.Date.Month, DateTime.Now.Date.Year, DateTime.Now.Hour, DateTime.Now.Minute));
       IQ2LoggerBase._streamWriter = new StreamWriter(IQ2LoggerBase._filePath, true);
       // Every module is reset to Warning on each init, so levels set earlier must be applied again
       // afterwards.
       foreach (ModuleName module in Enum.GetValues(typeof (ModuleName)))
         IQ2LoggerBase._moduleLevelMap[module] = MsgLevel.Warning;
       // Written at Warning, the lowest level that the reset map lets through.
-      IQ2LoggerBase._Write(ModuleName.Common, MsgLevel.Warning, string.Format("{0} was initialized", (object) applicationName));
-      IQ2LoggerBase._diskSpaceUpdateTimer.Elapsed += new ElapsedEventHandler(IQ2LoggerBase.DiskSpaceUpdateTimer_Elapsed);
+      IQ2LoggerBase._Write(ModuleName.Common, MsgLevel.Warning, string.Format("{0} was initialized", applicationName));
+      IQ2LoggerBase._diskSpaceUpdateTimer.Elapsed += IQ2LoggerBase.DiskSpaceUpdateTimer_Elapsed;
       IQ2LoggerBase._diskSpaceUpdateTimer.AutoReset = false;
       IQ2LoggerBase._diskSpaceUpdateTimer.Start();
       // Only the instance being created subscribes afterwards, so earlier loggers are released.
@@ -68,17 +68,13 @@ public abstract class IQ2LoggerBase
       if (IQ2LoggerBase._lastdiskSpaceLevel == FileUtils.DiskSpaceLevels.Available)
       {
         IQ2LoggerBase._lastdiskSpaceLevel = diskSpaceLevelFromPath;
-        LogMessageHandler logBaseMessageReceived = IQ2LoggerBase.LogBaseMessageReceived;
-        if (logBaseMessageReceived != null)
-          logBaseMessageReceived(MsgLevel.Critical, "Disk free space is low. Only error messages will be stored in log");
+        IQ2LoggerBase.LogBaseMessageReceived?.Invoke(MsgLevel.Critical, "Disk free space is low. Only error messages will be stored in log");
       }
     }
     else if (IQ2LoggerBase._lastdiskSpaceLevel != FileUtils.DiskSpaceLevels.Available)
     {
       IQ2LoggerBase._lastdiskSpaceLevel = FileUtils.DiskSpaceLevels.Available;
-      LogMessageHandler logBaseMessageReceived = IQ2LoggerBase.LogBaseMessageReceived;
-      if (logBaseMessageReceived != null)
-        logBaseMessageReceived(MsgLevel.Info, "Disk free space is is available. Log will will be completely activated");
+      IQ2LoggerBase.LogBaseMessageReceived?.Invoke(MsgLevel.Info, "Disk free space is is available. Log will will be completely activated");
     }
     // Re-arms the one-shot timer for the next check.
     IQ2LoggerBase._diskSpaceUpdateTimer.Start();
@@ -99,9 +95,9 @@ public abstract class IQ2LoggerBase
     {
       // Line layout: " yyyy-MM-dd HH:mm:ss,fff [Thread:    12]  [WARNING ]  [COMMON  ] text".
       IQ2LoggerBase._streamWriter.Write(DateTime.Now.ToString(" yyyy-MM-dd HH:mm:ss,fff"));
-      IQ2LoggerBase._streamWriter.Write(" [Thread: {0,5}] ", (object) Thread.CurrentThread.ManagedThreadId.ToString());
-      IQ2LoggerBase._streamWriter.Write(" [{0, -8}] ", (object) level.ToString().ToUpper());
-      IQ2LoggerBase._streamWriter.Write(" [{0, -8}] ", (object) moduleName.ToString().ToUpper());
+      IQ2LoggerBase._streamWriter.Write(" [Thread: {0,5}] ", Thread.CurrentThread.ManagedThreadId.ToString());
+      IQ2LoggerBase._streamWriter.Write(" [{0, -8}] ", level.ToString().ToUpper());
+      IQ2LoggerBase._streamWriter.Write(" [{0, -8}] ", moduleName.ToString().ToUpper());
       IQ2LoggerBase._streamWriter.WriteLine(message);
       if (exception != null)
         IQ2LoggerBase._WriteException(exception);
@@ -135,7 +131,7 @@ public abstract class IQ2LoggerBase
   {
     lock (IQ2LoggerBase.m_locker)
     {
-      IQ2LoggerBase._streamWriter.Write(exception.GetType().ToString() + " : " + exception.Message.ToString());
+      IQ2LoggerBase._streamWriter.Write(exception.GetType().ToString() + " : " + exception.Message);
       if (exception.InnerException != null)
       {
         IQ2LoggerBase._streamWriter.Write(" ----> ");
@@ -146,7 +142,7 @@ public abstract class IQ2LoggerBase
         IQ2LoggerBase._streamWriter.WriteLine();
       if (exception.StackTrace == null)
         return;
-      IQ2LoggerBase._streamWriter.WriteLine(exception.StackTrace.ToString());
+      IQ2LoggerBase._streamWriter.WriteLine(exception.StackTrace);
     }
   }
 

@@ -16,7 +16,7 @@ public class IQ2LoggerText : IQ2LoggerBase, ILogger
   public IQ2LoggerText(string folderPath, string applicationName)
   {
     IQ2LoggerBase.InitializeLogger(folderPath, applicationName);
-    IQ2LoggerBase.LogBaseMessageReceived += new LogMessageHandler(this.IQ2LoggerText_LogBaseMessageReceived);
+    IQ2LoggerBase.LogBaseMessageReceived += this.IQ2LoggerText_LogBaseMessageReceived;
   }
 
   /// <summary>
@@ -24,10 +24,7 @@ public class IQ2LoggerText : IQ2LoggerBase, ILogger
   /// </summary>
   private void IQ2LoggerText_LogBaseMessageReceived(MsgLevel msgLevel, string message)
   {
-    LogMessageHandler logMessageReceived = this.LogMessageReceived;
-    if (logMessageReceived == null)
-      return;
-    logMessageReceived(msgLevel, message);
+    this.LogMessageReceived?.Invoke(msgLevel, message);
   }
 
   public event LogMessageHandler LogMessageReceived;

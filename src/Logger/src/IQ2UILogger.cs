@@ -41,11 +41,11 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
   public void Clear()
   {
     // Marshalled to the UI thread, so a running WPF Application is required.
-    Application.Current.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
     {
       this._logItems.Clear();
       this.OnPropertyChanged("LogItems");
-    }), new object[0]);
+    }));
   }
 
   public event LogMessageHandler LogMessageReceived;
@@ -100,8 +100,7 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
 
   private void addNewItem(ModuleName moduleName, MsgLevel level, string message)
   {
-    IQLoggerItem iqLoggerItem = new IQLoggerItem(moduleName, DateTime.Now, level, message);
-    this.addNewItemUiContext(iqLoggerItem);
+    this.addNewItemUiContext(new IQLoggerItem(moduleName, DateTime.Now, level, message));
   }
 
   /// <summary>
@@ -110,28 +109,25 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
   /// </summary>
   private void addNewItemUiContext(IQLoggerItem newLogItem)
   {
-    Application.Current.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
     {
       this._logItems.Insert(0, newLogItem);
       if (this._logItems.Count > this.MaxLogSize)
         this._logItems.RemoveAt(this.LogItems.Count - 1);
       // PropertyChanged fires at most once per 200 ms, while the item itself is always inserted.
       // The last items of a burst get no notice until a later message.
-      if ((DateTime.Now - this._uiUpdateTime).TotalMilliseconds < 200.0)
+      if ((DateTime.Now - this._uiUpdateTime).TotalMilliseconds < UpdatePeriodMs)
         return;
       this.OnPropertyChanged("LogItems");
       this._uiUpdateTime = DateTime.Now;
-    }), new object[0]);
+    }));
   }
 
   public event PropertyChangedEventHandler PropertyChanged;
 
   protected void OnPropertyChanged(string name)
   {
-    PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-    if (propertyChanged == null)
-      return;
-    propertyChanged((object) this, new PropertyChangedEventArgs(name));
+    this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
   }
 
   /// <summary>
@@ -140,10 +136,9 @@ public class IQ2UILogger : ILogger, INotifyPropertyChanged
   /// </summary>
   public override string ToString()
   {
-    if (this.LogItems.Any<IQLoggerItem>())
+    if (this.LogItems.Any())
     {
-      string seed = "Module: Time: Level: Message:";
-      return this._logItems.Aggregate<IQLoggerItem, string>(seed, (Func<string, IQLoggerItem, string>) ((current, iqLoggerItem) => current + Environment.NewLine + iqLoggerItem.ToString()));
+      return this._logItems.Aggregate("Module: Time: Level: Message:", (current, iqLoggerItem) => current + Environment.NewLine + iqLoggerItem.ToString());
     }
     return string.Empty;
   }

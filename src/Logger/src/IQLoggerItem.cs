@@ -22,21 +22,20 @@ public class IQLoggerItem
   /// Black for Info, Debug and Trace, dark orange for Warning, and white for Error and Critical,
   /// which sit on a red background.
   /// </summary>
-  public System.Windows.Media.Brush MessageLevelColor
+  public Brush MessageLevelColor
   {
     get
     {
-      System.Windows.Media.Brush white = (System.Windows.Media.Brush) System.Windows.Media.Brushes.White;
       switch (this.MessageLevel)
       {
         case MsgLevel.Info:
         case MsgLevel.Debug:
         case MsgLevel.Trace:
-          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.Black;
+          return Brushes.Black;
         case MsgLevel.Warning:
-          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.DarkOrange;
+          return Brushes.DarkOrange;
         default:
-          return white;
+          return Brushes.White;
       }
     }
   }
@@ -44,20 +43,19 @@ public class IQLoggerItem
   /// <summary>
   /// The background is red only for Error and Critical.
   /// </summary>
-  public System.Windows.Media.Brush MessageColorBackground
+  public Brush MessageColorBackground
   {
     get
     {
-      System.Windows.Media.Brush red = (System.Windows.Media.Brush) System.Windows.Media.Brushes.Red;
       switch (this.MessageLevel)
       {
         case MsgLevel.Info:
         case MsgLevel.Debug:
         case MsgLevel.Trace:
         case MsgLevel.Warning:
-          return (System.Windows.Media.Brush) System.Windows.Media.Brushes.White;
+          return Brushes.White;
         default:
-          return red;
+          return Brushes.Red;
       }
     }
   }
@@ -83,6 +81,6 @@ public class IQLoggerItem
   /// </summary>
   public override string ToString()
   {
-    return this.Module.ToString() + " " + this.MessageTime.ToString() + " " + (object) this.MessageLevel + " " + this.MessageString;
+    return this.Module.ToString() + " " + this.MessageTime.ToString() + " " + this.MessageLevel + " " + this.MessageString;
   }
 }

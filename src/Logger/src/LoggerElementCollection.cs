@@ -12,28 +12,28 @@ public class LoggerElementCollection : ConfigurationElementCollection
 
   protected override ConfigurationElement CreateNewElement()
   {
-    return (ConfigurationElement) new LoggerModuleElement();
+    return new LoggerModuleElement();
   }
 
   protected override object GetElementKey(ConfigurationElement element)
   {
-    return (object) (element as LoggerModuleElement).ModuleName;
+    return (element as LoggerModuleElement).ModuleName;
   }
 
   public LoggerModuleElement this[ModuleName module]
   {
-    get => (LoggerModuleElement) base.BaseGet((object) module);
+    get => (LoggerModuleElement) base.BaseGet(module);
     // Replaces any existing entry. BaseAdd keys the new entry by the element's own ModuleName, not
     // by the indexer argument.
     set
     {
-      if (this.BaseGet((object) module) != null)
-        this.BaseRemove((object) module);
-      this.BaseAdd((ConfigurationElement) value, false);
+      if (this.BaseGet(module) != null)
+        this.BaseRemove(module);
+      this.BaseAdd(value, false);
     }
   }
 
-  public void Add(LoggerModuleElement element) => this.BaseAdd((ConfigurationElement) element);
+  public void Add(LoggerModuleElement element) => this.BaseAdd(element);
 
   public void Clear() => this.BaseClear();
 }

@@ -12,13 +12,13 @@ public class LoggerModuleElement : ConfigurationElement
   public ModuleName ModuleName
   {
     get => (ModuleName) this["module"];
-    set => this["module"] = (object) value;
+    set => this["module"] = value;
   }
 
   [ConfigurationProperty("level", DefaultValue = MsgLevel.Info, IsRequired = true)]
   public MsgLevel Level
   {
     get => (MsgLevel) this["level"];
-    set => this["level"] = (object) value;
+    set => this["level"] = value;
   }
 }

@@ -13,14 +13,14 @@ public static class FileUtils
   public static long GetDriveSize(char driveLetter)
   {
     // -1 means no ready drive matched. A drive that is not ready counts as not found and throws.
-    long num = -1;
+    long driveSize = -1;
     foreach (DriveInfo drive in DriveInfo.GetDrives())
     {
       // This is an exact char comparison, so the letter must match the case of DriveInfo.Name.
-      if (drive.IsReady && (int) drive.Name[0] == (int) driveLetter)
-        num = drive.TotalSize;
+      if (drive.IsReady && drive.Name[0] == driveLetter)
+        driveSize = drive.TotalSize;
     }
-    return num != -1L ? num : throw new ArgumentOutOfRangeException($"Drive [{driveLetter}] has not found");
+    return driveSize != -1L ? driveSize : throw new ArgumentOutOfRangeException($"Drive [{driveLetter}] has not found");
   }
 
   public static long GetDriveFreeSpace(char driveLetter)
@@ -28,7 +28,7 @@ public static class FileUtils
     long driveFreeSpace = -1;
     foreach (DriveInfo drive in DriveInfo.GetDrives())
     {
-      if (drive.IsReady && (int) drive.Name[0] == (int) driveLetter)
+      if (drive.IsReady && drive.Name[0] == driveLetter)
         driveFreeSpace = drive.TotalFreeSpace;
     }
     return driveFreeSpace != -1L ? driveFreeSpace : throw new ArgumentOutOfRangeException($"Drive [{driveLetter}] has not found");
@@ -61,12 +61,12 @@ public static class FileUtils
       throw new ArgumentOutOfRangeException($"Warning Percantage[{warningPercentage}] is lower, then critical [{criticalPercentage}] ");
     // Free space as a percentage of total size, e.g. 40 GB free of 500 GB gives 8, which with 10/5
     // yields Warning.
-    double num = (double) FileUtils.GetDriveFreeSpace(driveLetter) * 100.0 / (double) FileUtils.GetDriveSize(driveLetter);
-    if (num > (double) warningPercentage)
+    double freeSpacePercentage = FileUtils.GetDriveFreeSpace(driveLetter) * 100.0 / FileUtils.GetDriveSize(driveLetter);
+    if (freeSpacePercentage > warningPercentage)
       return FileUtils.DiskSpaceLevels.Available;
     // A value exactly at the warning threshold counts as Warning. A value exactly at the critical
     // threshold counts as Critical.
-    return num <= (double) warningPercentage && num > (double) criticalPercentage ? FileUtils.DiskSpaceLevels.Warning : FileUtils.DiskSpaceLevels.Critical;
+    return freeSpacePercentage <= warningPercentage && freeSpacePercentage > criticalPercentage ? FileUtils.DiskSpaceLevels.Warning : FileUtils.DiskSpaceLevels.Critical;
   }
 
   public static FileUtils.DiskSpaceLevels GetDiskSpaceLevelFromPath(
