@@ -153,7 +153,7 @@ namespace IQDevice
             get
             {
                 // With base 0.1, addition 0 and multiplier 10 this reads " + 0 ms = 1 ms".
-                return (" + " + minCycleTimeAdd + " ms = " + ((minCycleTimeBase * (double)MinCycleTimeMult) + minCycleTimeAdd) + " ms");
+                return (" + " + minCycleTimeAdd + " ms = " + ((minCycleTimeBase * MinCycleTimeMult) + minCycleTimeAdd) + " ms");
             }
         }
         [XmlIgnore]
@@ -161,9 +161,9 @@ namespace IQDevice
         {
             get
             {
-                double d1 = 0.1;
-                double d2 = 0.0;
-                return ((d1 * (double)(byte)((MstCycleTime & 63))) + d2) + " ms"; 
+                double cycleTimeBase = 0.1;
+                double cycleTimeAdd = 0.0;
+                return ((cycleTimeBase * (MstCycleTime & 63)) + cycleTimeAdd) + " ms";
             }
         }
 
@@ -353,13 +353,13 @@ namespace IQDevice
 
             // Copies the packed bytes as they are. Submit must run first for the length and OD
             // bits to match the current settings.
-            iQGenericDeviceDPP.MinCycleTime = (byte)MinCycleTime;
+            iQGenericDeviceDPP.MinCycleTime = MinCycleTime;
             iQGenericDeviceDPP.MSequenceCapability = MseqCapability;
-            iQGenericDeviceDPP.RevisionID = (RevisionIdIOL)revID;
-            iQGenericDeviceDPP.PDIn = (byte)PDIn;
-            iQGenericDeviceDPP.PDOut = (byte)PDOut;
+            iQGenericDeviceDPP.RevisionID = revID;
+            iQGenericDeviceDPP.PDIn = PDIn;
+            iQGenericDeviceDPP.PDOut = PDOut;
             iQGenericDeviceDPP.VendorID = vendorID;
-            iQGenericDeviceDPP.DeviceID = (uint)deviceID;
+            iQGenericDeviceDPP.DeviceID = deviceID;
             return iQGenericDeviceDPP;
         }
         public void Submit()

@@ -2,7 +2,6 @@ using com.galnoria.iqtools.UserControls;
 using com.galnoria.iqtools.IoLinkMasters.IOLink;
 using System;
 using System.Windows;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace IQDevice
@@ -21,7 +20,7 @@ namespace IQDevice
             // configuration untouched.
             _deviceConfigurationViewModel = (DeviceConfigurationViewModel)iqdevice.DeviceConfigurationViewModel.Clone();
             InitializeComponent();
-            this.Icon = (ImageSource)BitmapFrame.Create(IQToolResourceManager.GetUri("IconUrl"));
+            this.Icon = BitmapFrame.Create(IQToolResourceManager.GetUri("IconUrl"));
             this.DataContext = _deviceConfigurationViewModel;
             RevisionComboBox.ItemsSource = Enum.GetValues(typeof(RevisionIdIOL));
             PDInUnitComboBox.ItemsSource = PDOutUnitComboBox.ItemsSource = Enum.GetValues(typeof(PDLenUnit));

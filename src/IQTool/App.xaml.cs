@@ -16,12 +16,8 @@ namespace IQTool
     {
         protected override void OnStartup(StartupEventArgs e)
         {
-            AppDomain cd = AppDomain.CurrentDomain;
-
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            cd.UnhandledException += CurrentDomain_UnhandledException;
-
-            Assembly assembly = Assembly.GetExecutingAssembly();
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             string appName = Assembly.GetExecutingAssembly().GetName().Name;
             com.galnoria.iqtools.Init.Logger.ActiveLogger.InitializeLogger(com.galnoria.iqtools.Init.Logger.LoggerType.Text, Path.Combine(Path.GetTempPath(), appName), appName);

@@ -48,7 +48,7 @@ namespace IQTrace
 
         private string _monitorFailedString = String.Empty;
 
-        private int MaxDisplayItems = 1000;
+        private int MaxDisplayItems = DisplayItemsLimit;
 
         public RawMessageDirectionTypes DirectionType { get; set; }
         public ISearchParametersControl ActiveSearchControl { get; set; }
@@ -266,7 +266,7 @@ namespace IQTrace
                         // MaxDisplayItems is reset here, but the timer interval is not. After a
                         // critical slowdown the 1000 ms period stays in effect for later runs.
                         _viewModel.StartStopExecute(!String.IsNullOrEmpty(_monitorFailedString));
-                        MaxDisplayItems = 1000;
+                        MaxDisplayItems = DisplayItemsLimit;
                         TraceView.Items.Clear();
                         // The failure flag is cleared only after StartStopExecute has been given
                         // the previous failure state.

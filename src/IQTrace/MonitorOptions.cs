@@ -40,7 +40,7 @@ namespace IQTrace
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone() as MonitorOptions;
+            return this.MemberwiseClone();
         }
         #endregion
 
@@ -67,8 +67,8 @@ namespace IQTrace
                                 .ParseOD(IsParseOnRequest)
                                 .PDInLengthByte(parserConfiguration.PDInLength)
                                 .PDOutLengthByte(parserConfiguration.PDOutLength)
-                                .ODLengthBytePreoper((int)parserConfiguration.ODLengthPreoper)
-                                .ODLengthByteOper((int)parserConfiguration.ODLengthOper)
+                                .ODLengthBytePreoper(parserConfiguration.ODLengthPreoper)
+                                .ODLengthByteOper(parserConfiguration.ODLengthOper)
                                 .TraceSegmentSize(SegmentSize);
         }
 

@@ -318,7 +318,7 @@ namespace IQTrace.Search {
 
     public ISDUSearchParameters(TraceISDU model) {
       ErrorCode = model.ErrorCode;
-      WithError = ((TraceObject)model).IsError;
+      WithError = model.IsError;
       SearchIndex = model.Index;
       SearchSubIndex = model.SubIndex;
       SearchReqType = model.ReqType;
